@@ -1,0 +1,38 @@
+using System;
+using Resto.Front.Api;
+using Serilog.Core;
+using Serilog.Events;
+
+namespace Plugin.LogEventSinks
+{
+    public class IikoSink : ILogEventSink
+    {
+        private readonly IFormatProvider _formatProvider;
+
+        public IikoSink(IFormatProvider formatProvider)
+        {
+            _formatProvider = formatProvider;
+        }
+
+        public void Emit(LogEvent logEvent)
+        {
+            var message = logEvent.RenderMessage(_formatProvider);
+            // Fatal, Warning, Debug and Verbose all fall through to Warn; only Error and
+            // Information keep their own host level.
+            if (logEvent.Level == LogEventLevel.Error)
+            {
+                if (logEvent.Exception != null)
+                    PluginContext.Log.Error(message, logEvent.Exception);
+                else
+                    PluginContext.Log.Error(message);
+            }
+            else
+            {
+                if (logEvent.Level == LogEventLevel.Information)
+                    PluginContext.Log.Info(message);
+                else
+                    PluginContext.Log.Warn(message);
+            }
+        }
+    }
+}
