@@ -9,7 +9,7 @@ using Sentry;
 using Serilog;
 using Xunit;
 
-// Both tests redirect the console, which is the host log here, and set Serilog's static logger.
+// The tests redirect the console, which is the host log here, or set Serilog's static logger.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Plugin.Tests
