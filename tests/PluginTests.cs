@@ -88,7 +88,7 @@ namespace Plugin.Tests
 		}
 
 		[Fact]
-		public void IikoSinkMapsErrorAndInformationToTheirOwnHostLevelsAndTheRestToWarn()
+		public void IikoSinkMapsErrorAndFatalToErrorInformationToInfoAndTheRestToWarn()
 		{
 			var lines = HostLog(() =>
 			{
@@ -110,7 +110,7 @@ namespace Plugin.Tests
 			{
 				"ERROR Error alone",
 				"INFO Information",
-				"WARN Fatal",
+				"ERROR Fatal",
 				"WARN Warning",
 				"WARN Debug",
 				"WARN Verbose",

@@ -17,9 +17,9 @@ namespace Plugin.LogEventSinks
         public void Emit(LogEvent logEvent)
         {
             var message = logEvent.RenderMessage(_formatProvider);
-            // Fatal, Warning, Debug and Verbose all fall through to Warn; only Error and
-            // Information keep their own host level.
-            if (logEvent.Level == LogEventLevel.Error)
+            // Error and Fatal go to the host's Error, Information to Info; Warning, Debug and
+            // Verbose fall through to Warn.
+            if (logEvent.Level >= LogEventLevel.Error)
             {
                 if (logEvent.Exception != null)
                     PluginContext.Log.Error(message, logEvent.Exception);
