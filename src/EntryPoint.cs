@@ -5,7 +5,6 @@ using Plugin.Extensions;
 using Resto.Front.Api;
 using Resto.Front.Api.Attributes;
 using Serilog;
-using ILogger = Serilog.ILogger;
 
 namespace Plugin
 {
